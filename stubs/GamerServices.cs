@@ -62,7 +62,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         /// <summary>
         /// Reads the box's controller: D-pad up/down moves the focus, A picks, B cancels. Only a
-        /// press made while the box is open counts.
+        /// press made while the box is open counts, and the box closes once that press is let go.
         /// </summary>
         internal static void Poll()
         {
@@ -70,22 +70,29 @@ namespace Microsoft.Xna.Framework.GamerServices
             GamePadState now = GamePad.GetState(box.Player), before = box.Previous;
             box.Previous = now;
 
-            if (now.DPad.Up == ButtonState.Pressed && before.DPad.Up == ButtonState.Released && box.Focus > 0) box.Focus--;
-            else if (now.DPad.Down == ButtonState.Pressed && before.DPad.Down == ButtonState.Released && box.Focus < box.Buttons.Count - 1) box.Focus++;
+            if (box.Answered)
+            {
+                if (now.Buttons.A == ButtonState.Released && now.Buttons.B == ButtonState.Released) Close();
+            }
+            else if (now.DPad.Up == ButtonState.Pressed && before.DPad.Up == ButtonState.Released && box.Focus > 0) Console.WriteLine("  > " + box.Buttons[--box.Focus]);
+            else if (now.DPad.Down == ButtonState.Pressed && before.DPad.Down == ButtonState.Released && box.Focus < box.Buttons.Count - 1) Console.WriteLine("  > " + box.Buttons[++box.Focus]);
             else if (now.Buttons.A == ButtonState.Pressed && before.Buttons.A == ButtonState.Released) Answer(box.Focus);
             else if (now.Buttons.B == ButtonState.Pressed && before.Buttons.B == ButtonState.Released) Answer(null);
-            else return;
-            if (box != null) Console.WriteLine("  > " + box.Buttons[box.Focus]);
         }
 
         static void Answer(int? choice)
         {
+            box.Answered = true;
+            box.Choice = choice;
+            Console.WriteLine(choice == null ? "  cancelled" : "  picked " + box.Buttons[choice.Value]);
+        }
+
+        static void Close()
+        {
             MessageBox answered = box;
             box = null;
-            answered.Choice = choice;
             answered.IsCompleted = true;
             answered.Done.Set();
-            Console.WriteLine(choice == null ? "  cancelled" : "  picked " + answered.Buttons[choice.Value]);
             if (answered.Callback != null) answered.Callback(answered);
         }
 
@@ -95,6 +102,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             public List<string> Buttons;
             public int Focus;
             public int? Choice;
+            public bool Answered;
             public GamePadState Previous;
             public AsyncCallback Callback;
             public ManualResetEvent Done = new ManualResetEvent(false);

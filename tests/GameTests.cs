@@ -125,9 +125,7 @@ namespace Tests
         static IEnumerable Dream(Play p)
         {
             yield return p.Ceiling();
-            p.Pad.Held = Buttons.RightTrigger;
-            yield return p.Until(() => !(bool)p["Is_Awake"], 200);
-            p.Pad.Held = 0;
+            yield return p.Sleep();
             var nightmare = (nightmare)p["Nightmare"];
             var letters = (Texture2D[])p["image_symbol_letter"];
             string killer = (string)p["Killer_Name"];

@@ -141,12 +141,18 @@ namespace Tests
             Assert.Equal(scene.Ceiling, (scene)this["Scene"]);
         }
 
-        /// <summary>Holds the right trigger until the dream starts, then waits for the guess.</summary>
-        public IEnumerable Dream()
+        /// <summary>Holds the right trigger until the dream starts.</summary>
+        public IEnumerable Sleep()
         {
             Pad.Held = Buttons.RightTrigger;
             yield return Until(() => !(bool)this["Is_Awake"], 200);
             Pad.Held = 0;
+        }
+
+        /// <summary>Falls asleep, then waits for the guess.</summary>
+        public IEnumerable Dream()
+        {
+            yield return Sleep();
             yield return Until(() => (bool)this["Guess_Killer"], 5000);
             yield return Settled();
         }

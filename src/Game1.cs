@@ -617,7 +617,7 @@ namespace A_Killers_Dream
                 // The prompt pulses by up to 1/20 of its scale. Pulse goes into Math.Sin as
                 // radians.
                 Pulse += 0.1f;
-                if (Pulse >= 360) Pulse -= 360;
+                if (Pulse >= MathHelper.TwoPi) Pulse -= MathHelper.TwoPi;
             }
             else
             {
@@ -625,6 +625,7 @@ namespace A_Killers_Dream
 
                 if (Control.Buttons.A == ButtonState.Released) A_Pressed = false;
                 if (Control.Buttons.B == ButtonState.Released) B_Pressed = false;
+                if (Control.Buttons.Back == ButtonState.Released) Back_Pressed = false;
 
                 // A opens the help screen with CONTINUE enabled, and play starts from there. X
                 // opens the same screen with CONTINUE disabled.
@@ -676,7 +677,7 @@ namespace A_Killers_Dream
                         B_Pressed = true;
                     }
                 }
-                else if (Control.Buttons.Back == ButtonState.Pressed)
+                else if (Control.Buttons.Back == ButtonState.Pressed && !Back_Pressed)
                 {
                     Press_Start = true;
                     MySoundBank.PlayCue("click");
@@ -1786,6 +1787,7 @@ namespace A_Killers_Dream
                                 if (choice == 1)
                                 {
                                     GamePad.SetVibration((PlayerIndex)Primary_Pad, 0, 0);
+                                    player.Stop();
                                     // A stopped Cue cannot be played again, so fresh cues are
                                     // fetched for the next intro.
                                     for (int a = 0; a < Detective.Length; a++)

@@ -37,6 +37,10 @@ namespace Tests
         public static bool Run(Func<Play, IEnumerable> script, bool trial = true)
         {
             Guide.SimulateTrialMode = trial;
+            // The sounds of an earlier game are finalized now, before this game opens the audio
+            // device: finalized later, they stop this game's sounds.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             try
             {
                 using Game1 game = new Game1();

@@ -547,11 +547,11 @@ namespace A_Killers_Dream
                 list.RemoveAt(n);
             }
 
-            // The image indexes must be reset before Nighmare_Init, which reads Fast[Fast_Image]
+            // The image indexes must be reset before Nightmare_Init, which reads Fast[Fast_Image]
             // when it places the first symbol.
             Nightmare.Slow_Image = 0;
             Nightmare.Fast_Image = 0;
-            Nighmare_Init();
+            Nightmare_Init();
             #endregion
             #region Initialize Audio
             // Dreams come in pairs sharing an ambience: 1-2, 3-4 and 5-6.
@@ -1381,7 +1381,7 @@ namespace A_Killers_Dream
         /// is shuffled. With "JACOB" in an early dream, that is 5 letters and 5 shapes in random
         /// order.
         /// </summary>
-        void Nighmare_Init()
+        void Nightmare_Init()
         {
             #region Finalize Symbol Arrays
             List<Texture2D> list = new List<Texture2D>();

@@ -839,7 +839,7 @@ namespace A_Killers_Dream
             int MIROVIA_Cover_Height = 300,
                 MIROVIA_Banner_Height = 154;
 
-            spriteBatch.Draw(image_mirovia_back, Vector2.Zero, new Color((byte)255, (byte)255, (byte)255, (byte)255));
+            spriteBatch.Draw(image_mirovia_back, Vector2.Zero, Color.White);
             spriteBatch.Draw(image_mirovia_coin, new Vector2(640, 467), null, Color.White, MathHelper.ToRadians(Coin), new Vector2(image_mirovia_coin.Width / 2, image_mirovia_coin.Height / 2), 1, SpriteEffects.None, 0);
             spriteBatch.Draw(image_mirovia_logo, new Vector2(640, 467), null, Color.White, 0, new Vector2(image_mirovia_logo.Width / 2, image_mirovia_logo.Height / 2), 1, SpriteEffects.None, 0);
             spriteBatch.Draw(image_mirovia_bar, new Vector2(640 - image_mirovia_bar.Width / 2, 72), Color.White);
